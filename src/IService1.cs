@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization.Json;
+using System.Web.Script.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Web;
+using System.ServiceModel.Channels;
+using System.Security.Permissions;
+
+namespace PrideTix
+{
+    [ServiceContract]
+    public interface IService1
+    {
+        /// <summary>
+        /// The body is bound as a JSON array of Req1 and posted to /Leaddetails.
+        /// </summary>
+        [OperationContract]
+        [WebInvoke(UriTemplate = "/Leaddetails",
+          RequestFormat = WebMessageFormat.Json,
+          ResponseFormat = WebMessageFormat.Json,
+          Method = "POST")]
+        Message leaddeatils(List<Req1> req1);
+
+        /// <summary>
+        /// This has WebInvoke but no OperationContract, unlike leaddeatils above.
+        /// </summary>
+        [WebInvoke(UriTemplate = "/Leadstatus",
+         RequestFormat = WebMessageFormat.Json,
+         ResponseFormat = WebMessageFormat.Json,
+         Method = "POST")]
+        Message leadstatus(Request req1);
+
+    }
+}
