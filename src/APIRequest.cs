@@ -62,6 +62,8 @@ namespace PrideTix
                 StreamReader objstreamReader = new StreamReader(objHttpWebResponse.GetResponseStream());
                 string strReadResult = objstreamReader.ReadToEnd();
                 responseXML = strReadResult;
+                // Closing the reply hands its connection back; two left open block every later call.
+                objHttpWebResponse.Close();
                 return true;
             }
             catch (Exception ex)

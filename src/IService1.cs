@@ -23,8 +23,9 @@ namespace PrideTix
         Message leaddeatils(List<Req1> req1);
 
         /// <summary>
-        /// This has WebInvoke but no OperationContract, unlike leaddeatils above.
+        /// The body is bound as a JSON Request and posted to /Leadstatus.
         /// </summary>
+        [OperationContract]
         [WebInvoke(UriTemplate = "/Leadstatus",
          RequestFormat = WebMessageFormat.Json,
          ResponseFormat = WebMessageFormat.Json,

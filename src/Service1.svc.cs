@@ -21,7 +21,7 @@ namespace PrideTix
         {
             string reqstring = string.Empty;
             string reponse = string.Empty;
-            string url = "https://leads-uat.example/UAT/partner/addLeads";
+            string url = System.Configuration.ConfigurationManager.AppSettings["addLeadsUrl"] ?? "https://leads-uat.example/UAT/partner/addLeads";
             string apiToken = string.Empty;
             APIRequest obj = new APIRequest();
             Hashtable hashtable_parameters = new Hashtable();
@@ -86,7 +86,7 @@ namespace PrideTix
         {
             string reqstring = string.Empty;
             string reponse = string.Empty;
-            string url = "https://partner-api-uat.example/partner-uat/uat-external/lead-status/LeadStatus";
+            string url = System.Configuration.ConfigurationManager.AppSettings["leadStatusUrl"] ?? "https://partner-api-uat.example/partner-uat/uat-external/lead-status/LeadStatus";
             string apiToken = string.Empty;
             APIRequest obj = new APIRequest();
             Hashtable hashtable_parameters = new Hashtable();
