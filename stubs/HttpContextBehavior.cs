@@ -28,15 +28,15 @@ namespace PrideTix
 
         public object BeforeInvoke(InstanceContext instanceContext, IClientChannel channel, Message message)
         {
-            if (HttpContext.Current != null) return false;
+            // Set even when not null: a pooled thread can still hold an earlier call's context.
             Uri to = message.Headers.To;
             HttpContext.Current = new HttpContext(new HttpRequest("", to.GetLeftPart(UriPartial.Path), to.Query.TrimStart('?')), new HttpResponse(TextWriter.Null));
-            return true;
+            return null;
         }
 
         public void AfterInvoke(object correlationState)
         {
-            if ((bool)correlationState) HttpContext.Current = null;
+            HttpContext.Current = null;
         }
 
         public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) { }
