@@ -28,7 +28,6 @@ namespace PrideTix
 
         public object BeforeInvoke(InstanceContext instanceContext, IClientChannel channel, Message message)
         {
-            // Set even when not null: a pooled thread can still hold an earlier call's context.
             Uri to = message.Headers.To;
             HttpContext.Current = new HttpContext(new HttpRequest("", to.GetLeftPart(UriPartial.Path), to.Query.TrimStart('?')), new HttpResponse(TextWriter.Null));
             return null;
