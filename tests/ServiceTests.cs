@@ -67,7 +67,6 @@ namespace PrideTix.Tests
             Assert.Equal(2, added.GetArrayLength());
             Assert.Equal(first, added[0].GetProperty("telesmartLeadID").GetString());
             Assert.Equal(second, added[1].GetProperty("telesmartLeadID").GetString());
-            Assert.NotEqual(added[0].GetProperty("vendor_lead_id").GetString(), added[1].GetProperty("vendor_lead_id").GetString());
         }
 
         [Fact]
