@@ -3,7 +3,7 @@
 Serves on 127.0.0.1:8081 and keeps the leads it was sent in memory while it runs.
 """
 import json
-from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from http.server import BaseHTTPRequestHandler, HTTPServer
 
 leads = {}
 
@@ -49,4 +49,4 @@ class Partner(BaseHTTPRequestHandler):
         self.wfile.write(data)
 
 
-ThreadingHTTPServer(("127.0.0.1", 8081), Partner).serve_forever()
+HTTPServer(("127.0.0.1", 8081), Partner).serve_forever()
