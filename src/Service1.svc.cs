@@ -45,9 +45,10 @@ namespace PrideTix
                 // text.
                 int insertedid = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable_parameters);
 
-                // The partner's reply comes back through the ref argument; the code reads nothing
-                // else from the call.
-                obj.callApi(url, reqstring, ref reponse);
+                // The partner's reply comes back through the ref argument; a failed call (an error
+                // status or no answer) is passed on as 502 with that reply as the body.
+                if (!obj.callApi(url, reqstring, ref reponse))
+                    WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.BadGateway;
 
                 // This strips every occurrence of "200_" from the reply, not only a leading one,
                 // before it is logged or returned.
@@ -70,9 +71,10 @@ namespace PrideTix
             }
             catch (Exception ex)
             {
-                // The exception message is sent back as the body under a JSON content type, and no
-                // log row is updated.
+                // The exception message is sent back as the body under a JSON content type with
+                // status 500, and no log row is updated.
                 reponse = ex.Message;
+                WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.InternalServerError;
                 Message responsestring = WebOperationContext.Current.CreateTextResponse(reponse, "application/json; charset=utf-8", Encoding.UTF8);
                 return responsestring;
             }
@@ -105,7 +107,8 @@ namespace PrideTix
                 hashtable_parameters.Add("@RequestMessage", reqstring);
                 int insertedid = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable_parameters);
 
-                obj.callApi(url, reqstring, ref reponse);
+                if (!obj.callApi(url, reqstring, ref reponse))
+                    WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.BadGateway;
 
                 reponse = reponse.Replace("200_", "");
 
@@ -125,6 +128,7 @@ namespace PrideTix
             catch (Exception ex)
             {
                 reponse = ex.Message;
+                WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.InternalServerError;
                 Message responsestring = WebOperationContext.Current.CreateTextResponse(reponse, "application/json; charset=utf-8", Encoding.UTF8);
                 return responsestring;
             }

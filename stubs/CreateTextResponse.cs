@@ -21,6 +21,7 @@ namespace PrideTix
             message.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Raw));
             HttpResponseMessageProperty http = new HttpResponseMessageProperty();
             http.Headers[HttpResponseHeader.ContentType] = contentType;
+            http.StatusCode = context.OutgoingResponse.StatusCode;
             message.Properties.Add(HttpResponseMessageProperty.Name, http);
             return message;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
@@ -84,17 +85,19 @@ namespace PrideTix.Tests
         [Theory]
         [InlineData("Leaddetails", AddLeadsUrl, "[]", "[]")]
         [InlineData("Leadstatus", LeadStatusUrl, "{\"vendor_lead_id\":\"unknown\"}", "\"vendor_lead_id\":\"unknown\"")]
-        public void A_partner_error_status_gives_back_its_error_body(string operation, string partnerUrl, string json, string requestPart)
+        public void A_partner_error_status_gives_back_its_error_body_as_502(string operation, string partnerUrl, string json, string requestPart)
         {
             var partner = Post(partnerUrl, json);
             Assert.False(partner.IsSuccessStatusCode);
-            string reply = Body(Post(Service + operation, json));
+            var response = Post(Service + operation, json);
+            Assert.Equal(HttpStatusCode.BadGateway, response.StatusCode);
+            string reply = Body(response);
             Assert.Equal(Body(partner), reply);
             AssertLogged(operation, partnerUrl, requestPart, reply);
         }
 
         [Fact]
-        public void An_unreachable_partner_gives_back_the_connection_error()
+        public void An_unreachable_partner_gives_back_the_connection_error_as_502()
         {
             string root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "start"))) root = Path.GetDirectoryName(root);
@@ -107,7 +110,9 @@ namespace PrideTix.Tests
             try
             {
                 string id = Guid.NewGuid().ToString();
-                string reply = Body(Post(Service + "Leaddetails", "[{\"telesmartLeadID\":\"" + id + "\"}]"));
+                var response = Post(Service + "Leaddetails", "[{\"telesmartLeadID\":\"" + id + "\"}]");
+                Assert.Equal(HttpStatusCode.BadGateway, response.StatusCode);
+                string reply = Body(response);
                 Assert.Contains("Connection refused", reply);
                 AssertLogged("Leaddetails", AddLeadsUrl, id, reply);
             }
