@@ -14,7 +14,7 @@ namespace PrideTix
     public class APIRequest
     {
         //Post call for API    
-        public Boolean callApi(string url, string requestXML, ref string responseXML)
+        public Boolean callApi(string url, string requestJson, ref string responseJson)
         {
             try
             {
@@ -22,7 +22,7 @@ namespace PrideTix
                 string transactionId = Guid.NewGuid().ToString();
                 objHttpWebRequest.Method = "POST";
                 objHttpWebRequest.ContentType = "application/json";
-                string dataString = requestXML;
+                string dataString = requestJson;
                 // The length is the UTF-8 byte count, not the character count, so it matches the
                 // bytes written below; for example "é" is one character but counts as two bytes.
                 objHttpWebRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(dataString);
@@ -50,25 +50,25 @@ namespace PrideTix
                         using (StreamReader sr = new StreamReader(errorResponse.GetResponseStream()))
                         {
                             string output = sr.ReadToEnd();
-                            responseXML = output;
+                            responseJson = output;
                         }
                     }
                     else
                     {
-                        responseXML = e.Message;
+                        responseJson = e.Message;
                     }
                     return false;
                 }
                 StreamReader objstreamReader = new StreamReader(objHttpWebResponse.GetResponseStream());
                 string strReadResult = objstreamReader.ReadToEnd();
-                responseXML = strReadResult;
+                responseJson = strReadResult;
                 // Closing the reply hands its connection back; two left open block every later call.
                 objHttpWebResponse.Close();
                 return true;
             }
             catch (Exception ex)
             {
-                responseXML = ex.Message;
+                responseJson = ex.Message;
                 return false;
             }
         }

@@ -20,7 +20,7 @@ namespace PrideTix
           RequestFormat = WebMessageFormat.Json,
           ResponseFormat = WebMessageFormat.Json,
           Method = "POST")]
-        Message leaddeatils(List<Req1> req1);
+        Message leaddetails(List<Req1> leads);
 
         /// <summary>
         /// The body is bound as a JSON Request and posted to /Leadstatus.
@@ -30,7 +30,7 @@ namespace PrideTix
          RequestFormat = WebMessageFormat.Json,
          ResponseFormat = WebMessageFormat.Json,
          Method = "POST")]
-        Message leadstatus(Request req1);
+        Message leadstatus(Request request);
 
     }
 }

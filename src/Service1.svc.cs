@@ -17,20 +17,20 @@ namespace PrideTix
     /// </summary>
     public class Service1 : IService1
     {
-        public Message leaddeatils(List<Req1> req1)
+        public Message leaddetails(List<Req1> leads)
         {
             string reqstring = string.Empty;
-            string reponse = string.Empty;
+            string response = string.Empty;
             string url = System.Configuration.ConfigurationManager.AppSettings["addLeadsUrl"] ?? "https://leads-uat.example/UAT/partner/addLeads";
             string apiToken = string.Empty;
-            APIRequest obj = new APIRequest();
+            APIRequest apiRequest = new APIRequest();
             Hashtable hashtable_parameters = new Hashtable();
             DAL dal = new DAL();
             try
             {
                 // The same serialized text is logged under both URIs and sent to the partner, so
                 // the log rows match exactly what went out.
-                reqstring = new JavaScriptSerializer().Serialize(req1);
+                reqstring = new JavaScriptSerializer().Serialize(leads);
 
                 hashtable_parameters.Clear();
                 hashtable_parameters.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
@@ -47,55 +47,55 @@ namespace PrideTix
 
                 // The partner's reply comes back through the ref argument; a failed call (an error
                 // status or no answer) is passed on as 502 with that reply as the body.
-                if (!obj.callApi(url, reqstring, ref reponse))
+                if (!apiRequest.callApi(url, reqstring, ref response))
                     WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.BadGateway;
 
                 // This strips every occurrence of "200_" from the reply, not only a leading one,
                 // before it is logged or returned.
-                reponse = reponse.Replace("200_", "");
+                response = response.Replace("200_", "");
 
                 hashtable_parameters.Clear();
                 hashtable_parameters.Add("@Id", id);
-                hashtable_parameters.Add("@ResMessage", reponse);
+                hashtable_parameters.Add("@ResMessage", response);
                 // Both log rows get the reply only after the call returns, so a throw before this
                 // point leaves them without a response.
                 dal.execute_sprc("SP_UpdateLogs", hashtable_parameters);
 
                 hashtable_parameters.Clear();
                 hashtable_parameters.Add("@Id", insertedid);
-                hashtable_parameters.Add("@ResMessage", reponse);
+                hashtable_parameters.Add("@ResMessage", response);
                 dal.execute_sprc("SP_UpdateLogs", hashtable_parameters);
 
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(reponse, "application/json; charset=utf-8", Encoding.UTF8);
+                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
                 return responsestring;
             }
             catch (Exception ex)
             {
                 // The exception message is sent back as the body under a JSON content type with
                 // status 500, and no log row is updated.
-                reponse = ex.Message;
+                response = ex.Message;
                 WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.InternalServerError;
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(reponse, "application/json; charset=utf-8", Encoding.UTF8);
+                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
                 return responsestring;
             }
         }
 
         /// <summary>
-        /// Follows the same log, forward and update steps as leaddeatils, but for a single status
+        /// Follows the same log, forward and update steps as leaddetails, but for a single status
         /// request.
         /// </summary>
-        public Message leadstatus(Request req1)
+        public Message leadstatus(Request request)
         {
             string reqstring = string.Empty;
-            string reponse = string.Empty;
+            string response = string.Empty;
             string url = System.Configuration.ConfigurationManager.AppSettings["leadStatusUrl"] ?? "https://partner-api-uat.example/partner-uat/uat-external/lead-status/LeadStatus";
             string apiToken = string.Empty;
-            APIRequest obj = new APIRequest();
+            APIRequest apiRequest = new APIRequest();
             Hashtable hashtable_parameters = new Hashtable();
             DAL dal = new DAL();
             try
             {
-                reqstring = new JavaScriptSerializer().Serialize(req1);
+                reqstring = new JavaScriptSerializer().Serialize(request);
 
                 hashtable_parameters.Clear();
                 hashtable_parameters.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
@@ -107,29 +107,29 @@ namespace PrideTix
                 hashtable_parameters.Add("@RequestMessage", reqstring);
                 int insertedid = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable_parameters);
 
-                if (!obj.callApi(url, reqstring, ref reponse))
+                if (!apiRequest.callApi(url, reqstring, ref response))
                     WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.BadGateway;
 
-                reponse = reponse.Replace("200_", "");
+                response = response.Replace("200_", "");
 
                 hashtable_parameters.Clear();
                 hashtable_parameters.Add("@Id", id);
-                hashtable_parameters.Add("@ResMessage", reponse);
+                hashtable_parameters.Add("@ResMessage", response);
                 dal.execute_sprc("SP_UpdateLogs", hashtable_parameters);
 
                 hashtable_parameters.Clear();
                 hashtable_parameters.Add("@Id", insertedid);
-                hashtable_parameters.Add("@ResMessage", reponse);
+                hashtable_parameters.Add("@ResMessage", response);
                 dal.execute_sprc("SP_UpdateLogs", hashtable_parameters);
 
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(reponse, "application/json; charset=utf-8", Encoding.UTF8);
+                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
                 return responsestring;
             }
             catch (Exception ex)
             {
-                reponse = ex.Message;
+                response = ex.Message;
                 WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.InternalServerError;
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(reponse, "application/json; charset=utf-8", Encoding.UTF8);
+                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
                 return responsestring;
             }
         }
