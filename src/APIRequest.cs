@@ -19,19 +19,17 @@ namespace PrideTix
             try
             {
                 HttpWebRequest objHttpWebRequest = (HttpWebRequest)WebRequest.Create(url);
-                string transactionId = Guid.NewGuid().ToString();
                 objHttpWebRequest.Method = "POST";
                 objHttpWebRequest.ContentType = "application/json";
-                string dataString = requestJson;
                 // The length is the UTF-8 byte count, not the character count, so it matches the
                 // bytes written below; for example "é" is one character but counts as two bytes.
-                objHttpWebRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(dataString);
+                objHttpWebRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(requestJson);
                 // The timeout is in milliseconds, so a call waits up to three minutes.
                 objHttpWebRequest.Timeout = 180000;
                 using (Stream stream = objHttpWebRequest.GetRequestStream())
                 {
                     if (stream == null) return false;
-                    byte[] data = System.Text.Encoding.UTF8.GetBytes(dataString);
+                    byte[] data = System.Text.Encoding.UTF8.GetBytes(requestJson);
                     stream.Write(data, 0, data.Length);//write stream in request
                     stream.Close();
                 }
@@ -49,8 +47,7 @@ namespace PrideTix
                     {
                         using (StreamReader sr = new StreamReader(errorResponse.GetResponseStream()))
                         {
-                            string output = sr.ReadToEnd();
-                            responseJson = output;
+                            responseJson = sr.ReadToEnd();
                         }
                     }
                     else
@@ -60,8 +57,7 @@ namespace PrideTix
                     return false;
                 }
                 StreamReader objstreamReader = new StreamReader(objHttpWebResponse.GetResponseStream());
-                string strReadResult = objstreamReader.ReadToEnd();
-                responseJson = strReadResult;
+                responseJson = objstreamReader.ReadToEnd();
                 // Closing the reply hands its connection back; two left open block every later call.
                 objHttpWebResponse.Close();
                 return true;

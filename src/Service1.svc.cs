@@ -22,7 +22,6 @@ namespace PrideTix
             string reqstring = string.Empty;
             string response = string.Empty;
             string url = System.Configuration.ConfigurationManager.AppSettings["addLeadsUrl"] ?? "https://leads-uat.example/UAT/partner/addLeads";
-            string apiToken = string.Empty;
             APIRequest apiRequest = new APIRequest();
             Hashtable hashtable_parameters = new Hashtable();
             DAL dal = new DAL();
@@ -39,7 +38,7 @@ namespace PrideTix
                 int id = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable_parameters);
 
                 hashtable_parameters.Clear();
-                hashtable_parameters.Add("@RequestUri", url.ToString());
+                hashtable_parameters.Add("@RequestUri", url);
                 hashtable_parameters.Add("@RequestMessage", reqstring);
                 // This second row records the outbound URI and is updated with the same reply
                 // text.
@@ -66,17 +65,15 @@ namespace PrideTix
                 hashtable_parameters.Add("@ResMessage", response);
                 dal.execute_sprc("SP_UpdateLogs", hashtable_parameters);
 
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
-                return responsestring;
+                return WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
             }
             catch (Exception ex)
             {
-                // The exception message is sent back as the body under a JSON content type with
-                // status 500, and no log row is updated.
+                // The exception message is sent back as the body under a JSON content type, and no
+                // log row is updated.
                 response = ex.Message;
                 WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.InternalServerError;
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
-                return responsestring;
+                return WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
             }
         }
 
@@ -89,7 +86,6 @@ namespace PrideTix
             string reqstring = string.Empty;
             string response = string.Empty;
             string url = System.Configuration.ConfigurationManager.AppSettings["leadStatusUrl"] ?? "https://partner-api-uat.example/partner-uat/uat-external/lead-status/LeadStatus";
-            string apiToken = string.Empty;
             APIRequest apiRequest = new APIRequest();
             Hashtable hashtable_parameters = new Hashtable();
             DAL dal = new DAL();
@@ -103,7 +99,7 @@ namespace PrideTix
                 int id = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable_parameters);
 
                 hashtable_parameters.Clear();
-                hashtable_parameters.Add("@RequestUri", url.ToString());
+                hashtable_parameters.Add("@RequestUri", url);
                 hashtable_parameters.Add("@RequestMessage", reqstring);
                 int insertedid = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable_parameters);
 
@@ -122,15 +118,13 @@ namespace PrideTix
                 hashtable_parameters.Add("@ResMessage", response);
                 dal.execute_sprc("SP_UpdateLogs", hashtable_parameters);
 
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
-                return responsestring;
+                return WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
             }
             catch (Exception ex)
             {
                 response = ex.Message;
                 WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.InternalServerError;
-                Message responsestring = WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
-                return responsestring;
+                return WebOperationContext.Current.CreateTextResponse(response, "application/json; charset=utf-8", Encoding.UTF8);
             }
         }
     }
